@@ -295,6 +295,25 @@ namespace ORMap
             return returnValue;
         }
 
+        /// <summary>
+        /// 在给定的数据库连接与事务中保存实体：主键对应的记录存在时更新与entity不同的字段，否则插入这些字段
+        /// </summary>
+        internal int Save(DbCore dbCore, Entity entity)
+        {
+            string strTableName = this.GetTableName();
+            string[] arrCondition = this.GetEntityPrimaryField();
+            string[] arrConditionType = this.GetColumnsTypeFullName(arrCondition);
+            object[] arrConditionValue = this.GetEntityPrimaryFieldValue();
+            string[] arrColumn = (string[])this.GetDifferentColumns(entity).ToArray(typeof(string));
+            string[] arrColumnCSharpType = this.GetColumnsTypeFullName(arrColumn);
+            object[] objColumnValue = this.GetEntityFieldValue(arrColumn);
+            if (ORMapHelper.IsExist(dbCore, strTableName, arrCondition, arrConditionType, arrConditionValue))
+            {
+                return ORMapHelper.Update(dbCore, strTableName, arrCondition, arrConditionType, arrConditionValue, arrColumn, arrColumnCSharpType, objColumnValue);
+            }
+            return ORMapHelper.Insert(dbCore, strTableName, arrColumn, arrColumnCSharpType, objColumnValue);
+        }
+
         public int GetInt32MaxID()
         {
             try
@@ -755,13 +774,13 @@ namespace ORMap
         {
             DbCore dbRight = ORMapHelper.GetNewDbCore();
             string strSQLSelect = "SELECT * FROM " + strTableName;
-            string strWhere = ORMapHelper.ConstructWhereCondition(arrColumn, dbRight);
+            string strWhere = Common.ConstructWhereCondition(arrColumn, dbRight);
             string strSQL = strSQLSelect + (strWhere.Length > 0 ? " WHERE " + strWhere : "");
 
             //部分数据库类型的参数化查询字符需进行相应的处理
             if (dbRight.GetCurrentDatabaseType() == DatabaseType.Access || dbRight.GetCurrentDatabaseType() == DatabaseType.Db2 || dbRight.GetCurrentDatabaseType() == DatabaseType.MSSql || dbRight.GetCurrentDatabaseType() == DatabaseType.Oracle)
             {
-                strSQL = ORMapHelper.ReplaceSqlParameters(strSQL, dbRight.GetCurrentParameterToken, "?");
+                strSQL = Common.ReplaceSqlParameters(strSQL, dbRight.GetCurrentParameterToken, "?");
             }
 
             DBCommandWrapper dbCw = dbRight.GetSqlStringCommandWrapper(strSQL);

@@ -8,7 +8,6 @@ using System.Data.SqlClient;
 using System.Database;
 using System.Database.Extend;
 using SelreVik.ORMapHelp;
-using DbConnect;
 
 
 namespace ORMap
@@ -76,7 +75,7 @@ namespace ORMap
         /// <returns>取出的对象</returns>
         public Entitys GetEntitys(ListDictionary list)
         {
-            return this.GetEntitys(list, Operation.Equal);
+            return this.GetEntitys(list, Operation.EQUAL);
         }
 
         /// <summary> 
