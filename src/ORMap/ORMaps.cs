@@ -479,6 +479,7 @@ namespace ORMap
             DbCore dbCore = SelreVik.ORMapHelp.DbHelper.GetNewDbCore(this.CurrentDatabaseType, this.CurrentConnectionString);//创建数据库操作实体
 
             string strSql = "SELECT * FROM " + strTableName;
+            string[] arrConditionColumn = arrColumn;
             string strWhere = ORMap.Common.ConstructWhereCondition(ref arrColumn, dbCore, arrOperate, objColumnValue);
             string strOrderBy = ORMap.Common.ConstructOrderBySql(arrSortColumn, arrSort);
             strSql = strSql + (strWhere.Length > 0 ? " WHERE " + strWhere : "") + strOrderBy;
@@ -492,8 +493,9 @@ namespace ORMap
             for (int j = 0; j < arrColumn.Length; j++)
             {
                 string strColumnName = dbCore.GetCurrentParameterToken + arrColumn[j].Trim();
-                object strColumnValue = objColumnValue[j] == null ? DBNull.Value : objColumnValue[j];
-                string strColumnCSharpType = arrColumnCSharpType[j];
+                int index = Array.IndexOf(arrConditionColumn, arrColumn[j]);
+                object strColumnValue = objColumnValue[index] == null ? DBNull.Value : objColumnValue[index];
+                string strColumnCSharpType = arrColumnCSharpType[index];
 
                 AddInParameter(dbCore, cmd, strColumnName, strColumnValue, strColumnCSharpType);
             }
@@ -645,6 +647,7 @@ namespace ORMap
         private Entitys GetEntitys(DbCore dbCore, string strTableName, string[] arrColumn, string[] arrColumnCSharpType, object[] objColumnValue, string[] arrAllColumn, Operation[] arrOperate, string[] arrSortColumn, SortDirection[] arrSort)
         {
             string strSql = "SELECT * FROM " + strTableName;
+            string[] arrConditionColumn = arrColumn;
             string strWhere = ORMap.Common.ConstructWhereCondition(ref arrColumn, dbCore, arrOperate, objColumnValue);
             string strOrderBy = ORMap.Common.ConstructOrderBySql(arrSortColumn, arrSort);
             strSql = strSql + (strWhere.Length > 0 ? " WHERE " + strWhere : "") + strOrderBy;
@@ -658,8 +661,9 @@ namespace ORMap
             for (int j = 0; j < arrColumn.Length; j++)
             {
                 string strColumnName = dbCore.GetCurrentParameterToken + arrColumn[j].Trim();
-                object strColumnValue = objColumnValue[j] == null ? DBNull.Value : objColumnValue[j];
-                string strColumnCSharpType = arrColumnCSharpType[j];
+                int index = Array.IndexOf(arrConditionColumn, arrColumn[j]);
+                object strColumnValue = objColumnValue[index] == null ? DBNull.Value : objColumnValue[index];
+                string strColumnCSharpType = arrColumnCSharpType[index];
                 AddInParameter(dbCore, cmd, strColumnName, strColumnValue, strColumnCSharpType);
             }
 
