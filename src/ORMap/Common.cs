@@ -28,7 +28,7 @@ namespace ORMap {
             for (int i = 0; i < arrColumn.Length; i++) {
                 if (oper == Operation.IN || oper == Operation.NOT_IN) {
                     _listColumn.Add(arrColumn[i]);
-                    strWhere += arrColumn[i] + _strOper + " ( " + arrColumn[i].Trim() + " ) AND ";
+                    strWhere += arrColumn[i] + _strOper + " ( " + dbCore.GetCurrentParameterToken + arrColumn[i].Trim() + " ) AND ";
                     continue;
                 } else if (oper == Operation.IS_NULL || oper == Operation.IS_NOT_NULL) {
                     strWhere += arrColumn[i] + _strOper + " AND ";
@@ -55,7 +55,7 @@ namespace ORMap {
         /// <param name="arrColumn">Where条件中的字段</param>
         /// <param name="dbCore">数据接口</param>
         /// <param name="arrOperate">字段对应的比较符号</param>
-        /// <param name="colValues">字段对应的值</param>
+        /// <param name="colValues">字段对应的值；IN与NOT IN的值按逗号拆分（去掉两端的空格与单引号）为string[]写回，每个值一个参数（字段名_序号）</param>
         /// <returns>返回where条件的SQL语句</returns>
         internal static string ConstructWhereCondition(ref string[] arrColumn, DbCore dbCore, Operation[] arrOperate, object[] colValues) {
             string strWhere = string.Empty;
@@ -64,7 +64,15 @@ namespace ORMap {
             for (int i = 0; i < arrColumn.Length; i++) {
                 string _strOper = ParserOperation(arrOperate[i]);
                 if (arrOperate[i] == Operation.IN || arrOperate[i] == Operation.NOT_IN) {
-                    strWhere += arrColumn[i] + _strOper + " ( " + colValues[i].ToString() + " ) AND ";
+                    string[] arrValue = colValues[i].ToString().Split(',');
+                    string strParameters = string.Empty;
+                    for (int j = 0; j < arrValue.Length; j++) {
+                        arrValue[j] = arrValue[j].Trim().Trim('\'');
+                        strParameters += dbCore.GetCurrentParameterToken + arrColumn[i].Trim() + "_" + j + ", ";
+                    }
+                    colValues[i] = arrValue;
+                    _listColumn.Add(arrColumn[i]);
+                    strWhere += arrColumn[i] + _strOper + " ( " + strParameters.TrimEnd(',', ' ') + " ) AND ";
                     continue;
                 } else if (arrOperate[i] == Operation.IS_NULL || arrOperate[i] == Operation.IS_NOT_NULL) {
                     strWhere += arrColumn[i] + _strOper + " AND ";

@@ -798,6 +798,11 @@ namespace ORMap
                 System.Data.IDataReader dr = dbRight.ExecuteReader(dbCw);
                 if (dr.Read())
                 {
+                    //单参数构造时没有接收结果的实体，新建一个
+                    if (_entity1 == null)
+                    {
+                        _entity1 = (Entity)Activator.CreateInstance(typeof(Entity));
+                    }
                     //循环遍历赋值
                     for (int i = 0; i < arrAllColumn.Length; i++)
                     {
@@ -919,7 +924,8 @@ namespace ORMap
                 }
                 else
                 {
-                    _entity1 = default(Entity);
+                    dbRight.Close();
+                    return default(Entity);
                 }
                 dbRight.Close();
             }

@@ -179,12 +179,12 @@ namespace ORMap
             for (int i = 0; i < this._entitys.Count; i++)
             {
                 DataRow dr = dt.NewRow();
-                this._entity = (Entity)_entitys[i];
+                Entity entity = (Entity)_entitys[i];
                 for (int j = 0; j < arrAllColumn.Length; j++)
                 {
-                    Type structType = _entity.GetType();
+                    Type structType = entity.GetType();
                     FieldInfo myField = structType.GetField(this.GetFormatEntityPrivateField(arrAllColumn[j]), BindingFlags.NonPublic | BindingFlags.Instance);
-                    dr[arrAllColumn[j]] = myField.GetValue(this._entity);
+                    dr[arrAllColumn[j]] = myField.GetValue(entity);
                 }
                 dt.Rows.Add(dr);
             }
@@ -243,6 +243,16 @@ namespace ORMap
         /// <param name="strColumnCSharpType">参数值类型</param>
         internal void AddInParameter(DbCore dbCore, DBCommandWrapper cmd, string strColumnName, object objValue, string strColumnCSharpType)
         {
+            //IN与NOT IN的值列表：每个值一个参数，参数名为列名_序号
+            string[] arrValue = objValue as string[];
+            if (arrValue != null)
+            {
+                for (int i = 0; i < arrValue.Length; i++)
+                {
+                    this.AddInParameter(dbCore, cmd, strColumnName + "_" + i, arrValue[i], strColumnCSharpType);
+                }
+                return;
+            }
             DbType dbType = GetDBTypeByFullName(strColumnCSharpType);
             if (dbType != DbType.Object)
             {
@@ -626,6 +636,7 @@ namespace ORMap
                 {
                     dbCore.Close();
                 }
+                throw;
             }
             return _entitys;
         }
@@ -667,9 +678,10 @@ namespace ORMap
                 AddInParameter(dbCore, cmd, strColumnName, strColumnValue, strColumnCSharpType);
             }
 
+            IDataReader dr = null;
             try
             {
-                IDataReader dr = dbCore.ExecuteReader(cmd);
+                dr = dbCore.ExecuteReader(cmd);
                 while (dr.Read())
                 {
                     //创建实体
@@ -788,6 +800,15 @@ namespace ORMap
             }
             catch (Exception)
             {
+                throw;
+            }
+            finally
+            {
+                //调用者的连接还要执行其他命令，关闭读取器
+                if (dr != null)
+                {
+                    dr.Close();
+                }
             }
             return _entitys;
         }

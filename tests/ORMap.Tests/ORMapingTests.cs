@@ -42,6 +42,7 @@ namespace ORMap.Tests
             Member byAny = new Member();
             byAny.Name = "cy";
             Assert.Equal(50, Map(byAny).GetEntityByAny().Age);
+            Assert.Equal("bob", new ORMaping<Member>(member).GetEntity().Name);
         }
 
         [Fact]
@@ -50,7 +51,10 @@ namespace ORMap.Tests
             Member member = new Member();
             member.Id = 9;
             Assert.Null(Map(member).GetEntity());
-            Assert.Null(Map(new Member()).GetEntity(TestDatabase.Hash("Name", "nobody")));
+            Member found = new Member();
+            ORMaping<Member> map = new ORMaping<Member>(new Member(), found);
+            Assert.Null(map.GetEntity(TestDatabase.Hash("Name", "nobody")));
+            Assert.Same(found, map.GetEntity(TestDatabase.Hash("Name", "bob")));
         }
 
         [Fact]

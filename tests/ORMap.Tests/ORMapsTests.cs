@@ -54,6 +54,7 @@ namespace ORMap.Tests
         [InlineData(Operation.IS_NULL, "Name", null, "4")]
         [InlineData(Operation.IS_NOT_NULL, "Name", null, "1,2,3")]
         [InlineData(Operation.IN, "Id", "1,3", "1,3")]
+        [InlineData(Operation.IN, "Name", "ann, 'cy'", "1,3")]
         [InlineData(Operation.NOT_IN, "Id", "1,3", "2,4")]
         public void EachOperatorSelectsItsRows(Operation operate, string column, object value, string expectedIds)
         {
@@ -86,8 +87,22 @@ namespace ORMap.Tests
             dbCore.Open();
             List<Member> list = new List<Member>();
             Maps(list).GetEntitys(dbCore, TestDatabase.List("Age", 30), new Operation[] { Operation.GREATER_THAN }, new string[] { "Id" }, new SortDirection[] { SortDirection.DESC });
+            Maps(list).GetEntitys(dbCore, TestDatabase.List("Age", 30), new Operation[] { Operation.EQUAL }, new string[0], new SortDirection[0]);
             dbCore.Close();
-            Assert.Equal("4,3,2", Ids(list));
+            Assert.Equal("4,3,2,1", Ids(list));
+        }
+
+        [Fact]
+        public void AFailingQueryThrowsInsteadOfReturningAnEmptyList()
+        {
+            List<Member> list = new List<Member>();
+            string[] arrSortColumn = new string[] { "NoSuchColumn" };
+            SortDirection[] arrSort = new SortDirection[] { SortDirection.ASC };
+            Assert.ThrowsAny<Exception>(delegate { Maps(list).GetEntitys(TestDatabase.List(), new Operation[0], arrSortColumn, arrSort); });
+            DbCore dbCore = new DbCore(DatabaseType.MSSql, Member.GetConnectionString());
+            dbCore.Open();
+            Assert.ThrowsAny<Exception>(delegate { Maps(list).GetEntitys(dbCore, TestDatabase.List(), new Operation[0], arrSortColumn, arrSort); });
+            dbCore.Close();
         }
 
         [Fact]
@@ -108,7 +123,9 @@ namespace ORMap.Tests
             List<Member> list = new List<Member>();
             list.Add(TestDatabase.NewMember(2, "rob", 41));
             list.Add(TestDatabase.NewMember(5, "eve", 25));
-            Assert.Equal(2, Maps(list).Save());
+            ORMaps<Member, List<Member>> maps = Maps(list);
+            maps.ToDataTable();
+            Assert.Equal(2, maps.Save());
             Assert.Equal("1 ann 30|2 rob 41|3 cy 50|4  60|5 eve 25", TestDatabase.Rows());
         }
 
