@@ -798,10 +798,6 @@ namespace ORMap
                     _entitys.Add(_entityReturn);
                 }
             }
-            catch (Exception)
-            {
-                throw;
-            }
             finally
             {
                 //调用者的连接还要执行其他命令，关闭读取器
