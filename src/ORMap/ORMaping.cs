@@ -258,9 +258,9 @@ namespace ORMap
             bool isExist = true;
             string strtableName = GetTableName();
             string[] arrCondition = this.GetColumnsName(hashCondition);
-            string[] arrCount = this.GetColumnsTypeFullName(arrCondition);
+            string[] arrConditionType = this.GetColumnsTypeFullName(arrCondition);
             object[] arrConditionValue = this.GetColumnsValues(arrCondition, hashCondition);
-            isExist = ORMapHelper.IsExist(strtableName, arrCondition, arrCount, arrConditionValue);
+            isExist = ORMapHelper.IsExist(strtableName, arrCondition, arrConditionType, arrConditionValue);
 
             int returnValue = -1;
             if (isExist)
@@ -279,9 +279,9 @@ namespace ORMap
             bool isExist = true;
             string strtableName = GetTableName();
             string[] arrCondition = this.GetColumnsName(listCondition);
-            string[] arrCount = this.GetColumnsTypeFullName(arrCondition);
+            string[] arrConditionType = this.GetColumnsTypeFullName(arrCondition);
             object[] arrConditionValue = this.GetColumnsValues(arrCondition, listCondition);
-            isExist = ORMapHelper.IsExist(strtableName, arrCondition, arrCount, arrConditionValue);
+            isExist = ORMapHelper.IsExist(strtableName, arrCondition, arrConditionType, arrConditionValue);
 
             int returnValue = -1;
             if (isExist)
@@ -972,7 +972,7 @@ namespace ORMap
         /// <summary>
         /// 获取对象的主健类型
         /// </summary>
-        private string[] GetGetEntityPrimaryFieldTypeFullName()
+        private string[] GetEntityPrimaryFieldTypeFullName()
         {
             string[] arrColumn = GetEntityPrimaryField();
             return GetColumnsTypeFullName(arrColumn);
@@ -1005,7 +1005,7 @@ namespace ORMap
         /// </summary>
         /// <param name="strEntityProperty">实体类属性</param>
         /// <returns></returns>
-        private bool IsPrimayKey(string strEntityProperty)
+        private bool IsPrimaryKey(string strEntityProperty)
         {
             Type type = typeof(Entity);
             object[] attributes = type.GetProperty(strEntityProperty).GetCustomAttributes(false);
