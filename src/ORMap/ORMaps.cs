@@ -431,8 +431,8 @@ namespace ORMap
             object[] objValue = new object[Length];
             for (int i = 0; i < Length; i++)
             {
-                string filedName = this.GetFormatEntityPrivateField(strPropertyNames[i]);
-                FieldInfo myField = typInfo.GetField(filedName, BindingFlags.NonPublic | BindingFlags.Instance);
+                string fieldName = this.GetFormatEntityPrivateField(strPropertyNames[i]);
+                FieldInfo myField = typInfo.GetField(fieldName, BindingFlags.NonPublic | BindingFlags.Instance);
                 objValue[i] = myField.GetValue(_entity);
             }
             return objValue;
@@ -504,10 +504,10 @@ namespace ORMap
             {
                 string strColumnName = dbCore.GetCurrentParameterToken + arrColumn[j].Trim();
                 int index = Array.IndexOf(arrConditionColumn, arrColumn[j]);
-                object strColumnValue = objColumnValue[index] == null ? DBNull.Value : objColumnValue[index];
+                object columnValue = objColumnValue[index] == null ? DBNull.Value : objColumnValue[index];
                 string strColumnCSharpType = arrColumnCSharpType[index];
 
-                AddInParameter(dbCore, cmd, strColumnName, strColumnValue, strColumnCSharpType);
+                AddInParameter(dbCore, cmd, strColumnName, columnValue, strColumnCSharpType);
             }
 
             try
@@ -673,9 +673,9 @@ namespace ORMap
             {
                 string strColumnName = dbCore.GetCurrentParameterToken + arrColumn[j].Trim();
                 int index = Array.IndexOf(arrConditionColumn, arrColumn[j]);
-                object strColumnValue = objColumnValue[index] == null ? DBNull.Value : objColumnValue[index];
+                object columnValue = objColumnValue[index] == null ? DBNull.Value : objColumnValue[index];
                 string strColumnCSharpType = arrColumnCSharpType[index];
-                AddInParameter(dbCore, cmd, strColumnName, strColumnValue, strColumnCSharpType);
+                AddInParameter(dbCore, cmd, strColumnName, columnValue, strColumnCSharpType);
             }
 
             IDataReader dr = null;
