@@ -427,7 +427,6 @@ namespace ORMap
         /// </summary>
         private string[] GetColumnsName(System.Collections.Hashtable hash)
         {
-            int count = hash.Count;
             System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
 
             //根据给定的哈希表，返回实体类中包含的字段名数组
@@ -456,7 +455,6 @@ namespace ORMap
         /// </summary>
         private string[] GetColumnsName(System.Collections.Specialized.ListDictionary list)
         {
-            int count = list.Count;
             System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
 
             //根据给定的列表，返回实体类中包含的字段名数组
@@ -554,9 +552,6 @@ namespace ORMap
 
             System.Reflection.PropertyInfo[] arrInfo = typeof(Entity).GetProperties();
 
-            int count = arrInfo.Length;
-            int specifyCount = arrColumn.Length;
-
             for (int i = 0; i < arrInfo.Length; i++)
             {
                 bool exist = false;
@@ -593,8 +588,6 @@ namespace ORMap
             System.Collections.ArrayList arrList = new System.Collections.ArrayList();
 
             System.Reflection.PropertyInfo[] arrInfo = typeof(Entity).GetProperties();
-
-            int count = arrInfo.Length;
 
             for (int i = 0; i < arrInfo.Length; i++)
             {
@@ -733,7 +726,6 @@ namespace ORMap
         private object[] GetEntityFieldValue(string[] arrColumn)
         {
             Type type = typeof(Entity);
-            System.Reflection.PropertyInfo[] arrInfo = typeof(Entity).GetProperties();
 
             int count = arrColumn.Length;
             object[] objColumn = new object[count];
@@ -753,7 +745,6 @@ namespace ORMap
         private object[] GetEntityFieldValue(Entity entity, string[] arrColumn)
         {
             Type type = typeof(Entity);
-            System.Reflection.PropertyInfo[] arrInfo = typeof(Entity).GetProperties();
 
             int count = arrColumn.Length;
             object[] objColumn = new object[count];
@@ -984,7 +975,6 @@ namespace ORMap
         private object[] GetEntityPrimaryFieldValue()
         {
             Type type = typeof(Entity);
-            System.Reflection.PropertyInfo[] arrInfo = typeof(Entity).GetProperties();
 
             string[] arrColumn = GetEntityPrimaryField();
             int count = arrColumn.Length;
@@ -1035,7 +1025,6 @@ namespace ORMap
         {
             string strReturn = "";
             Type type = typeof(Entity);
-            System.Reflection.PropertyInfo[] arrInfo = typeof(Entity).GetProperties();
             for (int i = arrAllColumn.Length, j = 0; j < i; j++)
             {
                 string fieldNameFormat = this.GetFormatEntityPrivateField(arrAllColumn[j]);
@@ -1059,7 +1048,6 @@ namespace ORMap
         {
             string strReturn = "";
             Type type = typeof(Entity);
-            System.Reflection.PropertyInfo[] arrInfo = typeof(Entity).GetProperties();
             for (int i = arrAllColumn.Length, j = 0; j < i; j++)
             {
                 string fieldNameFormat = this.GetFormatEntityPrivateField(arrAllColumn[j]);

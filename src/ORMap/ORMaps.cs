@@ -39,8 +39,7 @@ namespace ORMap
         {
             Type t = typeof(Entity);
             object objReturn = t.InvokeMember("GetDatabaseType", BindingFlags.InvokeMethod, null, null, new object[0]);
-            DatabaseType ddDbType = (DatabaseType)objReturn;
-            return ddDbType;
+            return (DatabaseType)objReturn;
         }
         internal string GetCurrentConnectionString()
         {
@@ -59,8 +58,7 @@ namespace ORMap
         {
              Type t = typeof(Entity);
              object objReturn = t.InvokeMember("GetDBTypeByFullName", BindingFlags.InvokeMethod, null, null, new object[] { strTypeFullName });
-             DbType enumType = (DbType)objReturn;
-            return enumType;
+            return (DbType)objReturn;
         }
 
         #endregion
@@ -325,7 +323,6 @@ namespace ORMap
         /// <returns>列名数组</returns>
         private string[] GetColumnsName(Hashtable hash)
         {
-            int num = hash.Count;
             ArrayList arrayList = new ArrayList();
             string[] arrColumns = GetColumnsName();
             foreach (DictionaryEntry de in hash)
@@ -353,7 +350,6 @@ namespace ORMap
         /// <returns>列名数组</returns>
         private string[] GetColumnsName(ListDictionary list)
         {
-            int num = list.Count;
             ArrayList arrayList = new ArrayList();
             string[] arrColumns = GetColumnsName();
             foreach (DictionaryEntry de in list)
