@@ -1029,9 +1029,8 @@ namespace ORMap
             {
                 string fieldNameFormat = this.GetFormatEntityPrivateField(arrAllColumn[j]);
                 System.Reflection.FieldInfo fieldInfo = type.GetField(fieldNameFormat, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-                System.Reflection.FieldInfo fieldInfo_Entity = type.GetField(fieldNameFormat, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
                 object value = fieldInfo.GetValue(_entity); //值
-                object value_Entity = fieldInfo_Entity.GetValue(_entity1);  //值1   
+                object value_Entity = fieldInfo.GetValue(_entity1);  //值1   
                 if ((value != null && value_Entity == null) || (value == null && value_Entity != null) || (value != null && value_Entity != null && value.ToString() != value_Entity.ToString()))
                 {
                     strReturn = strReturn + arrAllColumn[j] + ",";
@@ -1052,9 +1051,8 @@ namespace ORMap
             {
                 string fieldNameFormat = this.GetFormatEntityPrivateField(arrAllColumn[j]);
                 System.Reflection.FieldInfo fieldInfo = type.GetField(fieldNameFormat, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-                System.Reflection.FieldInfo fieldInfo_Entity = type.GetField(fieldNameFormat, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
                 object value = fieldInfo.GetValue(entity); //值
-                object value_Entity = fieldInfo_Entity.GetValue(_entity1);  //值1   
+                object value_Entity = fieldInfo.GetValue(_entity1);  //值1   
                 if ((value != null && value_Entity == null) || (value == null && value_Entity != null) || (value != null && value_Entity != null && value.ToString() != value_Entity.ToString()))
                 {
                     strReturn = strReturn + arrAllColumn[j] + ",";
